@@ -1,0 +1,114 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
+using Common.Structures;
+
+namespace Common.Utils
+{
+    /// <summary>
+    /// 进程
+    /// </summary>
+    public class ProcessUtil
+    {
+        /// <summary>
+        /// Shows simulated progress while process runs. Progress climbs to 95, and 100 is reported
+        /// only after process completes.
+        /// </summary>
+        public static async Task SimulationProgressAsync(
+            Func<int, Task> reportProgress,
+            Func<CancellationToken, Task> process,
+            CancellationTokenSource cts,
+            AsyncManualResetEvent pauseEvent = null)
+        {
+            // With no pause event given, progress is never paused.
+            pauseEvent ??= new AsyncManualResetEvent(true);
+
+            if (process == null)
+            {
+                if (reportProgress != null)
+                    await reportProgress(100).ConfigureAwait(false);
+                return;
+            }
+
+            try
+            {
+                var progressTask = SimulationProgress(reportProgress, pauseEvent, cts);
+                var processTask = process(cts.Token);
+                // WhenAny does not stop the progress loop when process finishes. It keeps running
+                // until it reaches 95 or cts is cancelled.
+                await Task.WhenAny(processTask, progressTask).ConfigureAwait(false);
+                await processTask.ConfigureAwait(false);
+
+                if (reportProgress != null)
+                    await reportProgress(100).ConfigureAwait(false);
+            }
+            catch (OperationCanceledException ex) when (ex.CancellationToken.IsCancellationRequested)
+            {
+            }
+            catch (Exception)
+            {
+            }
+
+
+            async Task SimulationProgress(
+                Func<int, Task> reportProgress,
+                AsyncManualResetEvent pauseEvent,
+                CancellationTokenSource cts
+            )
+            {
+                var progress = 0;
+                try
+                {
+                    while (progress < 95)
+                    {
+                        cts.Token.ThrowIfCancellationRequested();
+                        await pauseEvent.WaitAsync(cts.Token).ConfigureAwait(false);
+                        // Steps 2 every 300 ms, so 95 is reached after 48 steps, about 14.4 s.
+                        progress = Math.Min(progress + 2, 95);
+                        if (reportProgress != null) await reportProgress(progress).ConfigureAwait(false);
+
+                        await Task.Delay(300, cts.Token).ConfigureAwait(false);
+                    }
+                }
+                catch (OperationCanceledException)
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// 强制关闭具体进程名称的所有进程(若无，则跳过)
+        /// </summary>
+        /// <param name="processName"></param>
+        public static void SafeKillProgressByName(string processName)
+        {
+            var processId = Process.GetCurrentProcess().Id;
+            foreach (var p in Process.GetProcessesByName(processName))
+            {
+                if (processId == p.Id)
+                {
+                    continue;
+                }
+
+                if (p.HasExited)
+                {
+                    continue;
+                }
+
+                try
+                {
+                    p.Kill(); // 关闭进程
+                    // Waits at most 1 s. A process that has not exited by then is left without
+                    // further checks.
+                    p.WaitForExit(1000); // 等待进程退出
+                }
+                catch (Exception ex) when (ex is System.ComponentModel.Win32Exception || ex is InvalidOperationException || ex is NotSupportedException)
+                {
+                    // 记录失败原因
+                    Console.WriteLine($"终止进程 {p.Id} 失败: {ex.Message}");
+                }
+            }
+        }
+    }
+}

@@ -65,7 +65,7 @@ namespace ArchivePreviewHandlerLib
                     {
                         long.TryParse(line.Substring(14), out packedSize);
                     }
-                    else if (line == "Attributes = D") //文件夹
+                    else if (line.StartsWith("Attributes = D")) //文件夹
                     {
                         isFolder = true;
                     }

@@ -5,7 +5,7 @@ using System.Windows;
 using FileAssociationManager.Services;
 using FileAssociationManager.Views;
 
-using NetPower.Utils;
+using Common.Utils;
 
 using RpcCommon.Interfaces;
 

@@ -7,7 +7,7 @@ using CommunityToolkit.Mvvm.Input;
 using Common.Models;
 using Common.Utils;
 
-using NetPower.Stores;
+using Common.Stores;
 
 using Prism.Mvvm;
 

@@ -1,5 +1,7 @@
 using System.Windows;
 
+using FileAssociationManager.ViewModels;
+
 namespace FileAssociationManager.Views;
 
 /// <summary>
@@ -13,5 +15,8 @@ public partial class FileAssociationView : Window
     public FileAssociationView()
     {
         InitializeComponent();
+        var viewModel = (FileAssociationViewModel)DataContext;
+        Loaded += (_, _) => viewModel.LoadedCommand.Execute(null);
+        Unloaded += (_, _) => viewModel.UnloadedCommand.Execute(null);
     }
 }

@@ -170,7 +170,6 @@ namespace AntdUI
             if (this.Owner is not { } tree) return;
 
             this.Nodes!.Insert(index, item.CreateNode(tree));
-            if (item.Expand) item.Node!.Expand();
             if (this._parent?.Expand == true) this._parent.Node!.Expand();
         }
 

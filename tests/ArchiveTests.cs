@@ -111,5 +111,9 @@ public class ArchiveTests
 
         var item = Assert.Single(archive.ArchiveItems);
         Assert.Equal(("top.bin", 0L, 7L, true), (item.Name, item.Size, item.PackedSize, item.Encrypted));
+
+        var empty = new ArchiveFile();
+        empty.LoadItems(null);
+        Assert.Empty(empty.ArchiveItems);
     }
 }

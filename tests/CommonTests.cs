@@ -104,7 +104,13 @@ public class CommonTests
         gate.Reset();
         Assert.False(gate.IsSet);
         using var cts = new CancellationTokenSource(50);
+        var other = gate.WaitAsync();
         await Assert.ThrowsAnyAsync<OperationCanceledException>(() => gate.WaitAsync(cts.Token));
+        Assert.False(other.IsCompleted);
+
+        gate.Set();
+        await other;
+        Assert.True(gate.IsSet);
     }
 
     [Fact]
@@ -132,10 +138,10 @@ public class CommonTests
     {
         var progress = new Recorder<TimeSpan>();
         var completed = 0;
-        await CouponUtil.CountdownToEndTimeAsync(DateTime.Now.AddMilliseconds(120), progress, interval: 25, completed: () => completed++);
+        await CouponUtil.CountdownToEndTimeAsync(DateTime.Now.AddMilliseconds(330), progress, interval: 100, completed: () => completed++);
 
         Assert.Equal(TimeSpan.Zero, progress.Values[progress.Values.Count - 1]);
-        Assert.True(progress.Values.Count > 2);
+        Assert.InRange(progress.Values.Count, 3, 330 / 100 + 2);
         Assert.Equal(1, completed);
     }
 
@@ -146,6 +152,7 @@ public class CommonTests
         var report = ReportInto(reported);
         using var cts = new CancellationTokenSource();
         await ProcessUtil.SimulationProgressAsync(report, ct => Task.Delay(700, ct), cts);
+        await Task.Delay(700);
 
         Assert.Equal(2, reported[0]);
         Assert.Equal(100, reported[reported.Count - 1]);

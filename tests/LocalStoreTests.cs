@@ -35,4 +35,15 @@ public class LocalStoreTests
         Assert.False(LocalStore.Instance.GetOrCreate(key, () => new AppSettingInfo(), _ => { }).IsRecommended);
         Assert.False(LocalStore.Instance.GetOrCreate<AppSettingInfo>(key, () => throw new InvalidOperationException("created again"), _ => { }).IsRecommended);
     }
+
+    [Fact]
+    public void AStringThatLooksLikeADateComesBackUnchanged()
+    {
+        var key = "Text-" + Guid.NewGuid().ToString("N");
+        const string text = "2024-01-02T03:04:05Z";
+        LocalStore.Instance.Set(key, text, TimeSpan.FromDays(1));
+
+        Assert.Equal(text, LocalStore.Instance.GetOrCreate<string>(key, () => throw new InvalidOperationException("created again"), _ => { }));
+        Assert.Equal(text, LocalStore.Instance.GetOrCreate<string>(key, () => throw new InvalidOperationException("created again"), _ => { }));
+    }
 }

@@ -13,7 +13,7 @@ namespace ArchivePreviewHandlerLib
         /// </summary>
         public static void LoadItems(this ArchiveFile archive, List<string> lines)
         {
-            if (lines?.Any() is false) return;
+            if (lines?.Any() is not true) return;
 
             // Entries are read only after the "----------" separator. If it is missing, IndexOf
             // gives -1, so scanning starts at 0.

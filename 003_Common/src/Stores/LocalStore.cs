@@ -64,7 +64,8 @@ public class LocalStore
 
     private static Dictionary<string, Entry> Load() =>
         File.Exists(FilePath)
-            ? JsonConvert.DeserializeObject<Dictionary<string, Entry>>(File.ReadAllText(FilePath)) ?? new()
+            ? JsonConvert.DeserializeObject<Dictionary<string, Entry>>(
+                  File.ReadAllText(FilePath), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) ?? new()
             : new();
 
     private static void Save(Dictionary<string, Entry> entries)

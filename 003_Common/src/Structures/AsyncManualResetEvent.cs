@@ -27,8 +27,10 @@ public class AsyncManualResetEvent
     {
         // Captured once, so a later Reset cannot swap the task this call awaits.
         var waiter = this._tcs;
-        using var registration = cancellationToken.Register(() => waiter.TrySetCanceled(cancellationToken));
-        await waiter.Task.ConfigureAwait(false);
+        // The token cancels only this wait, not the shared task of the event and its other waiters.
+        var cancelled = new TaskCompletionSource<bool>();
+        using var registration = cancellationToken.Register(() => cancelled.TrySetCanceled(cancellationToken));
+        await await Task.WhenAny(waiter.Task, cancelled.Task).ConfigureAwait(false);
     }
 
     /// <summary>

@@ -88,7 +88,8 @@ namespace Common.Utils
                 try
                 {
                     //最后一次不足 tick 时，等剩余时间一次完成
-                    await Task.Delay(remaining < tick ? remaining : tick, cancellationToken);
+                    // 向上取整到毫秒：Task.Delay 截断不足 1 毫秒的部分
+                    await Task.Delay(remaining < tick ? TimeSpan.FromMilliseconds(Math.Ceiling(remaining.TotalMilliseconds)) : tick, cancellationToken);
                 }
                 catch (OperationCanceledException)
                 {

@@ -33,12 +33,20 @@ namespace Common.Utils
 
             try
             {
-                var progressTask = SimulationProgress(reportProgress, pauseEvent, cts);
+                // The progress loop has its own token, so it stops when process ends, and ends
+                // before 100 is reported, without cancelling the caller's cts.
+                using var progressCts = CancellationTokenSource.CreateLinkedTokenSource(cts.Token);
+                var progressTask = SimulationProgress(reportProgress, pauseEvent, progressCts);
                 var processTask = process(cts.Token);
-                // WhenAny does not stop the progress loop when process finishes. It keeps running
-                // until it reaches 95 or cts is cancelled.
-                await Task.WhenAny(processTask, progressTask).ConfigureAwait(false);
-                await processTask.ConfigureAwait(false);
+                try
+                {
+                    await processTask.ConfigureAwait(false);
+                }
+                finally
+                {
+                    progressCts.Cancel();
+                    await progressTask.ConfigureAwait(false);
+                }
 
                 if (reportProgress != null)
                     await reportProgress(100).ConfigureAwait(false);

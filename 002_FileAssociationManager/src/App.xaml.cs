@@ -20,9 +20,12 @@ public partial class App : Application
 
     protected override void OnStartup(StartupEventArgs e)
     {
-        // Without arguments no window is shown and no pipe host is opened.
+        // Without arguments no window is shown and no pipe host is opened, so the program ends.
         if (e.Args.Length == 0)
+        {
+            Shutdown();
             return;
+        }
         ShutdownMode = ShutdownMode.OnMainWindowClose;
         // 创建一个启动 WcfRpcService 的宿主
         if (_serviceHost == null)
@@ -44,6 +47,8 @@ public partial class App : Application
             // Close throws on a faulted host, so it is aborted instead.
             if (_serviceHost?.State != CommunicationState.Faulted)
                 _serviceHost?.Close();
+            else
+                _serviceHost.Abort();
         }
         catch (Exception)
         {

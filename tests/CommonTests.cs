@@ -160,7 +160,7 @@ public class CommonTests
     }
 
     [Fact]
-    public async Task SimulatedProgressWithoutProcessOrWithFailureSkipsTheClimb()
+    public async Task SimulatedProgressWithoutProcessSkipsTheClimbAndPassesOnAFailure()
     {
         var reported = new List<int>();
         var report = ReportInto(reported);
@@ -169,7 +169,7 @@ public class CommonTests
         Assert.Equal(new[] { 100 }, reported);
 
         reported.Clear();
-        await ProcessUtil.SimulationProgressAsync(report, _ => throw new IOException(), cts);
+        await Assert.ThrowsAsync<IOException>(() => ProcessUtil.SimulationProgressAsync(report, _ => throw new IOException(), cts));
         Assert.DoesNotContain(100, reported);
     }
 

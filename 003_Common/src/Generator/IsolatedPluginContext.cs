@@ -76,8 +76,16 @@ public class IsolatedPluginContext<TPlugin> : IDisposable where TPlugin : class
                           typeof(PluginLoaderProxy<TPlugin>).FullName!);
 
 
-        // 通过代理加载插件
-        this._proxy.LoadPlugin(this._path,typeName);
+        // 通过代理加载插件. A failed load unloads the new domain before its exception goes on.
+        try
+        {
+            this._proxy.LoadPlugin(this._path,typeName);
+        }
+        catch
+        {
+            this.Dispose();
+            throw;
+        }
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ namespace Common.Utils
             if (key == null) throw new System.ArgumentNullException(nameof(key));
 
             var dict = Storage.GetOrCreateValue(target);
-            // Writers lock the per-target dictionary, but Get and TryGet read it without the lock.
+            // Set, Get and TryGet lock the per-target dictionary.
             lock (dict)
             {
                 // Setting an existing key overwrites its value.
@@ -36,9 +36,10 @@ namespace Common.Utils
 
             // An unknown target or key returns default(TValue). Unlike TryGet, this cannot be told
             // apart from a stored default.
-            return Storage.TryGetValue(target, out var dict) && dict.TryGetValue(key, out var value)
-                ? value
-                : default;
+            if (!Storage.TryGetValue(target, out var dict))
+                return default;
+            lock (dict)
+                return dict.TryGetValue(key, out var value) ? value : default;
         }
 
         public static bool TryGet(object target, TKey key, out TValue value)
@@ -48,7 +49,10 @@ namespace Common.Utils
             if (target == null || key == null)
                 return false;
 
-            return Storage.TryGetValue(target, out var dict) && dict.TryGetValue(key, out value);
+            if (!Storage.TryGetValue(target, out var dict))
+                return false;
+            lock (dict)
+                return dict.TryGetValue(key, out value);
         }
     }
 }

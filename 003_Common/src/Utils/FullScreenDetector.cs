@@ -31,11 +31,8 @@ namespace Common.Utils
         [DllImport("user32.dll")]
         private static extern uint GetWindowThreadProcessId(IntPtr hWnd, out uint lpdwProcessId);
 
-        [DllImport("user32.dll")]
+        [DllImport("user32.dll", SetLastError = true)]
         private static extern bool AttachThreadInput(uint idAttach, uint idAttachTo, bool fAttach);
-
-        [DllImport("kernel32.dll")]
-        private static extern uint GetLastError();
 
         [DllImport("user32.dll")]
         private static extern bool SystemParametersInfo(uint uiAction, uint uiParam, ref RECT pvParam, uint fWinIni);
@@ -88,7 +85,7 @@ namespace Common.Utils
             // Attaching is only a probe: only the last error is used. A successful attach is
             // undone at once, and only the error code ERROR_INVALID_PARAMETER yields true.
             var attached = AttachThreadInput(shellThreadId, foregroundThreadId, true);
-            var error = attached ? 0u : GetLastError();
+            var error = attached ? 0u : (uint)Marshal.GetLastWin32Error();
             if (attached) AttachThreadInput(shellThreadId, foregroundThreadId, false);
             return error == ERROR_INVALID_PARAMETER;
         }

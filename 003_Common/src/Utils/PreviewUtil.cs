@@ -32,7 +32,7 @@ namespace Common.Utils
                 // 对应 .zip, .rar 等后缀的类名
                 var progId = ext;
                 // 创建 ShellExId 路径
-                var regKey = Registry.ClassesRoot.CreateSubKey($"{progId}\\shellex\\{{8895b1c6-b41f-4c1c-a562-0d564250836f}}");
+                using var regKey = Registry.ClassesRoot.CreateSubKey($"{progId}\\shellex\\{{8895b1c6-b41f-4c1c-a562-0d564250836f}}");
                 // 设置 ShellExId（必须和组件里 [Guid(...)] 相同）
                 regKey?.SetValue("", value);
             }

@@ -54,9 +54,6 @@ namespace Common.Utils
             catch (OperationCanceledException ex) when (ex.CancellationToken.IsCancellationRequested)
             {
             }
-            catch (Exception)
-            {
-            }
 
 
             async Task SimulationProgress(
@@ -91,21 +88,23 @@ namespace Common.Utils
         /// <param name="processName"></param>
         public static void SafeKillProgressByName(string processName)
         {
-            var processId = Process.GetCurrentProcess().Id;
+            using var current = Process.GetCurrentProcess();
+            var processId = current.Id;
             foreach (var p in Process.GetProcessesByName(processName))
             {
+                using var process = p;
                 if (processId == p.Id)
-                {
-                    continue;
-                }
-
-                if (p.HasExited)
                 {
                     continue;
                 }
 
                 try
                 {
+                    if (p.HasExited)
+                    {
+                        continue;
+                    }
+
                     p.Kill(); // 关闭进程
                     // Waits at most 1 s. A process that has not exited by then is left without
                     // further checks.

@@ -36,10 +36,7 @@ namespace Common.Utils
 
             // An unknown target or key returns default(TValue). Unlike TryGet, this cannot be told
             // apart from a stored default.
-            if (!Storage.TryGetValue(target, out var dict))
-                return default;
-            lock (dict)
-                return dict.TryGetValue(key, out var value) ? value : default;
+            return TryGet(target, key, out var value) ? value : default;
         }
 
         public static bool TryGet(object target, TKey key, out TValue value)
